@@ -146,7 +146,7 @@ public static class SceneList
         // only by jumping. The item stone hangs above the track, out of reach without a jump.
         GameObject level = Obj("Level");
         Box(Obj("Tiles1", level, -7, -2.5f), 46, 1);
-        Box(Obj("Tiles2", level, 60, -2.5f), 80, 1);
+        Box(Obj("Tiles2", level, 70, -2.5f), 100, 1);
         Box(Obj("JumpTrig", level, 13, -1.5f), 1, 1, true);
         Box(Obj("DeathZone", level, 25, -7), 30, 2, true);
         Box(Obj("ItemStoneAreaTrig", level, 31, -1.5f), 1, 1, true);
