@@ -40,7 +40,7 @@ namespace UnityEngine
             Flush();
         }
 
-        // Clears every object, kept ones too, and restarts time and the random seed.
+        // Clears every object, kept ones too, restores the time scales and restarts the random seed.
         public static void Reset(int seed = 1)
         {
             foreach (GameObject g in roots.Concat(kept).ToList()) Kill(g);

@@ -23,23 +23,22 @@ namespace UnityEngine
         public override bool Equals(object o) => base.Equals(o);
         public override int GetHashCode() => base.GetHashCode();
 
-        public static void Destroy(Object obj, float t = 0) => Engine.Destroy(obj as GameObject ?? ((Component)obj).gameObject, t);
+        public static void Destroy(Object obj, float t = 0) => Engine.Destroy((GameObject)obj, t);
+
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject g = (target as Component)?.gameObject ?? (GameObject)target;
-            Engine.roots.Remove(g);
-            Engine.kept.Add(g);
+            Engine.roots.Remove((GameObject)target);
+            Engine.kept.Add((GameObject)target);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Component
         {
-            GameObject source = (original as Component)?.gameObject ?? original as GameObject;
-            GameObject copy = source.Copy();
-            copy.name = source.name + "(Clone)";
+            GameObject copy = original.gameObject.Copy();
+            copy.name = original.name + "(Clone)";
             copy.transform.position = position;
             Engine.roots.Add(copy);
             Engine.Awaken(copy);
-            return original is Component c ? (T)(Object)copy.components.First(k => k.GetType() == c.GetType()) : (T)(Object)copy;
+            return (T)copy.components.First(k => k.GetType() == original.GetType());
         }
 
         public static T[] FindObjectsOfType<T>() where T : Component => Engine.Objects().SelectMany(g => g.components.OfType<T>()).ToArray();

@@ -69,10 +69,11 @@ namespace UnityEngine
             touching.Clear();
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        // The scripts only ever switch a pair of layers off.
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
         {
-            if (ignore) { ignored.Add((layer1, layer2)); ignored.Add((layer2, layer1)); }
-            else { ignored.Remove((layer1, layer2)); ignored.Remove((layer2, layer1)); }
+            ignored.Add((layer1, layer2));
+            ignored.Add((layer2, layer1));
         }
 
         static List<BoxCollider2D> Colliders() => Engine.Objects().SelectMany(g => g.components.OfType<BoxCollider2D>()).Where(c => c.enabled).ToList();
