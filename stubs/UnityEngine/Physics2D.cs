@@ -84,6 +84,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             List<BoxCollider2D> colliders = Colliders();
+            Dictionary<BoxCollider2D, Rigidbody2D> bodies = colliders.ToDictionary(c => c, c => c.body);
             foreach (Rigidbody2D rb in Engine.Objects().Select(g => g.GetComponent<Rigidbody2D>()).Where(rb => rb).ToList())
             {
                 if (rb.constraints == RigidbodyConstraints2D.FreezeAll) continue;
@@ -94,7 +95,7 @@ namespace UnityEngine
                 if (rb.velocity.y > 0) continue;
                 for (int i = 0; i < own.Count; i++)
                     foreach (BoxCollider2D o in colliders)
-                        if (!o.isTrigger && o.body != rb && before[i] >= o.top - 1e-4f && Touch(own[i], o))
+                        if (!o.isTrigger && bodies[o] != rb && before[i] >= o.top - 1e-4f && Touch(own[i], o))
                         {
                             rb.transform.position += Vector3.up * (o.top - own[i].bottom);
                             rb.velocity.y = 0;
@@ -102,12 +103,11 @@ namespace UnityEngine
             }
 
             var now = new HashSet<(Collider2D, Collider2D)>();
-            colliders = Colliders();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     BoxCollider2D a = colliders[i], b = colliders[j];
-                    Rigidbody2D ba = a.body, bb = b.body;
+                    Rigidbody2D ba = bodies[a], bb = bodies[b];
                     if ((!ba && !bb) || ba == bb || !Touch(a, b)) continue;
                     now.Add((a, b));
                     bool enter = !touching.Contains((a, b));
