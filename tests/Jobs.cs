@@ -70,28 +70,29 @@ public class Jobs : Play
     [Fact]
     public void J3_MenuButtonsShowAndHideTheirPanels()
     {
+        // A sprite button acts once its 0.1 s flash is over.
+        void Press(string path)
+        {
+            Engine.Click(path);
+            Engine.Run(0.1f);
+        }
+
         Menu();
-        Engine.Click("Tournament");
-        Engine.Run(0.1f);
+        Press("Tournament");
         Assert.True(GameManager.isTournament);
         Assert.Equal("GoUp_Show", Anim("CharacterSelection"));
-        Engine.Click("CharacterSelection/Back");
-        Engine.Run(0.1f);
+        Press("CharacterSelection/Back");
         Assert.False(GameManager.isTournament);
         Assert.Equal("GoUp_Hide", Anim("CharacterSelection"));
-        Engine.Click("Race");
-        Engine.Run(0.1f);
+        Press("Race");
         Assert.False(GameManager.isTournament);
         Assert.Equal("GoUp_Show", Anim("CharacterSelection"));
-        Engine.Click("SelectLevel/Back");
-        Engine.Run(0.1f);
+        Press("SelectLevel/Back");
         Assert.Equal("GoUp_Hide", Anim("SelectLevel"));
         Assert.Equal("GoUp_Show", Anim("CharacterSelection"));
-        Engine.Click("ShowTutorial");
-        Engine.Run(0.1f);
+        Press("ShowTutorial");
         Assert.Equal("GoUp_Show", Anim("Tutorial"));
-        Engine.Click("Tutorial/Back");
-        Engine.Run(0.1f);
+        Press("Tutorial/Back");
         Assert.Equal("GoUp_Hide", Anim("Tutorial"));
     }
 

@@ -126,7 +126,7 @@ namespace UnityEngine
             else if (target.GetComponent<EventSystems.EventTrigger>() is EventSystems.EventTrigger trigger)
                 foreach (var entry in trigger.triggers) entry.callback.Invoke(new EventSystems.BaseEventData());
             else if (target.components.OfType<Collider2D>().Any(c => c.enabled))
-                foreach (MonoBehaviour b in target.components.OfType<MonoBehaviour>().ToList()) Send(b, "OnMouseDown");
+                Send(target, "OnMouseDown");
         }
 
         internal static AsyncOperation StartLoad(string scene, int frames)
@@ -200,9 +200,10 @@ namespace UnityEngine
             if (result is IEnumerator routine) b.StartCoroutine(routine);
         }
 
-        internal static void Send(GameObject g, string message, object arg)
+        // The message to every script on the object.
+        internal static void Send(GameObject g, string message, params object[] args)
         {
-            foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) Send(b, message, arg);
+            foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) Send(b, message, args);
         }
     }
 
