@@ -8,7 +8,7 @@ public class AdmobAds : MonoBehaviour
 {
 
     string appID = "YOUR_ADMOB_APP_ID";
-    string bannerID = string.Empty;
+    string bannerID = "YOUR_ADMOB_BANNER_ID";
     string interstitialID = "YOUR_ADMOB_INTERSTITIAL_ID";
 
     public bool testDevice = false;

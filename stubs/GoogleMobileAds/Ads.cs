@@ -1,8 +1,9 @@
-// Stand-in for Google's mobile ad service (GoogleMobileAds, GoogleMobileAds.Api): no network, never fails;
-// a shown ad prints one line.
+// Stand-in for Google's mobile ad service (GoogleMobileAds, GoogleMobileAds.Api): no network; a load with an
+// empty ad unit id fails on the next frame, any other loads at once; a shown ad prints one line.
 using System;
+using UnityEngine;
 
-#pragma warning disable CS0067 // the failure and leaving events are never raised here
+#pragma warning disable CS0067 // the leaving event is never raised here
 
 namespace GoogleMobileAds.Api
 {
@@ -20,7 +21,12 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs { }
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        // Raises the failure on the next frame, as the service answers a request later.
+        internal static void Raise(object ad, EventHandler<AdFailedToLoadEventArgs> failed) =>
+            Engine.updaters.Add(() => { failed?.Invoke(ad, new AdFailedToLoadEventArgs()); return false; });
+    }
 
     public class AdSize
     {
@@ -32,13 +38,15 @@ namespace GoogleMobileAds.Api
     public class InterstitialAd
     {
         bool loaded;
+        readonly string adUnitId;
         public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        public InterstitialAd(string adUnitId) { }
+        public InterstitialAd(string adUnitId) => this.adUnitId = adUnitId;
 
         public void LoadAd(AdRequest request)
         {
+            if (adUnitId == "") { AdFailedToLoadEventArgs.Raise(this, OnAdFailedToLoad); return; }
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -59,12 +67,17 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
+        readonly string adUnitId;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position) => this.adUnitId = adUnitId;
 
-        public void LoadAd(AdRequest request) => OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        public void LoadAd(AdRequest request)
+        {
+            if (adUnitId == "") AdFailedToLoadEventArgs.Raise(this, OnAdFailedToLoad);
+            else OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
         public void Show() => Console.WriteLine("ad banner shown");
         public void Destroy() => Console.WriteLine("ad banner destroyed");
     }

@@ -105,7 +105,7 @@ namespace UnityEngine
             Time.deltaTime = FrameTime * Time.timeScale;
             if (clicked) Click(clicked);
             foreach (MonoBehaviour b in Behaviours().Where(b => b.enabled)) Send(b, "Update");
-            updaters.RemoveAll(u => !u());
+            foreach (Func<bool> u in updaters.ToList()) if (!u()) updaters.Remove(u);
             foreach (Coroutine c in routines.ToList())
                 if (!c.done && !c.endOfFrame && c.frame < frame && time >= c.until - 1e-6) c.Step();
             foreach (MonoBehaviour b in Behaviours().Where(b => b.enabled)) Send(b, "LateUpdate");
