@@ -157,11 +157,19 @@ public class AI_Control : MonoBehaviour {
 			// never rises with jumps.
 			camera.position = new Vector3(Mathf.Lerp(camera.position.x, transform.position.x + camFollowOffset, Time.deltaTime * smoothCameraSens), 0, -10);
 			lastXpos = transform.position.x;
+		}
+    }
 
+	void Update()
+	{
+		// A key press lasts one frame and a frame may run no physics step, so keys are read here;
+		// a paused race (timeScale 0) runs no physics step and takes no key.
+		if (isPlayer && Time.timeScale > 0)
+		{
         if (Input.GetKeyDown(KeyCode.UpArrow)) Jump();
         if (Input.GetKeyDown(KeyCode.RightShift)) Shoot();
 		}
-    }
+	}
 
 	/// <summary>
 	/// Rank is the number of racers ahead of this one, 0 meaning first, and it indexes
@@ -240,6 +248,13 @@ public class AI_Control : MonoBehaviour {
 			isFinished = true;
 			gm.Rank(transform, pos + 1, false);
 		}
+        // Rivals jump a moment after entering a jump trigger, with a random 0.1 to 0.2 second
+        // delay.
+        else if (!isPlayer && other.name.StartsWith("JumpTrig"))
+		{
+			yield return new WaitForSeconds(Random.Range(0.1f, 0.2f));
+			Jump();
+		}
 	}
 
     IEnumerator OnCollisionEnter2D(Collision2D other)
@@ -272,14 +287,6 @@ public class AI_Control : MonoBehaviour {
 			GetComponent<Animator>().Play(moveAnimation);
 			move = true;
 
-		}
-		
-        // Rivals jump a moment after entering a jump trigger, with a random 0.1 to 0.2 second
-        // delay.
-        if (!isPlayer && other.name.StartsWith("JumpTrig"))
-		{
-			yield return new WaitForSeconds(Random.Range(0.1f, 0.2f));
-			Jump();
 		}
 	}
 
@@ -435,6 +442,8 @@ public class AI_Control : MonoBehaviour {
 		// rank; with pos 2 that is orgSpeed + 15.
 		while (true)
 		{
+			// The leader has no racer just ahead and runs at orgSpeed.
+			moveSpeed = orgSpeed;
 			foreach (AI_Control ac in pControls)
 			{
 				if (ac.pos == pos - 1)

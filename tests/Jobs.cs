@@ -266,7 +266,7 @@ public class Jobs : Play
     }
 
     // The seeds under which the player's stone gives each item.
-    const int Protector = 1, SpeedUp = 2, Cloud = 3, SuperJump = 5, Spike = 11;
+    const int Protector = 1, SpeedUp = 7, Cloud = 2, SuperJump = 3, Spike = 17;
 
     static Transform ItemRace(int seed)
     {
