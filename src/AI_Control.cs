@@ -29,7 +29,7 @@ public class AI_Control : MonoBehaviour {
 	private bool move;
 
 	[HideInInspector] public int pos;
-	private int pLayer;
+	private int playersLayer;
 	private float bounds;
 	private bool isPlayer;
 	private List<Transform> opponents = new List<Transform>();
@@ -73,7 +73,7 @@ public class AI_Control : MonoBehaviour {
 		gm = GameObject.Find("GameManager").GetComponent<GameManager>();
 
 		rb = GetComponent<Rigidbody2D>();
-		pLayer = LayerMask.NameToLayer("Players");
+		playersLayer = LayerMask.NameToLayer("Players");
 		startMoveSpeed = moveSpeed;
 		startJumpSpeed = jumpSpeed;
 		startFillPowerFactor = fillPowerFactor;
@@ -166,8 +166,8 @@ public class AI_Control : MonoBehaviour {
 		// a paused race (timeScale 0) runs no physics step and takes no key.
 		if (isPlayer && Time.timeScale > 0)
 		{
-        if (Input.GetKeyDown(KeyCode.UpArrow)) Jump();
-        if (Input.GetKeyDown(KeyCode.RightShift)) Shoot();
+			if (Input.GetKeyDown(KeyCode.UpArrow)) Jump();
+			if (Input.GetKeyDown(KeyCode.RightShift)) Shoot();
 		}
 	}
 
@@ -177,14 +177,14 @@ public class AI_Control : MonoBehaviour {
 	/// </summary>
 	void LateUpdate()
 	{
-		int smallerThenMe = 0;
+		int racersAhead = 0;
 
 		foreach (Transform opponent in opponents)
 		{
-			if (opponent.position.x > transform.position.x) smallerThenMe++;
+			if (opponent.position.x > transform.position.x) racersAhead++;
 		}
 
-		pos = smallerThenMe;
+		pos = racersAhead;
 		
 		if (isPlayer)
 		{
@@ -207,7 +207,7 @@ public class AI_Control : MonoBehaviour {
 			
 			// playersIndexes is keyed by the GameObject name, so racer names must match its keys.
 			GameObject.Find("Canvas/PlayerIsDead/" + gm.playersIndexes[name]).GetComponent<Animator>().Play("Show");
-			if (isPlayer) GameObject.Find("Canvas/Controls").gameObject.SetActive(false);
+			if (isPlayer) GameObject.Find("Canvas/Controls").SetActive(false);
 			PlayAudio(gm.sounds[gm.playersIndexes[name]].lose_others[Random.Range(0, gm.sounds[gm.playersIndexes[name]].lose_others.Length)]);
 			
 			yield return new WaitForSeconds(1);
@@ -344,7 +344,7 @@ public class AI_Control : MonoBehaviour {
 
 		jumpState = false;
 		// Rays skip the Players layer, so standing on another racer does not count as ground.
-		int layerMask = 1 << pLayer;
+		int layerMask = 1 << playersLayer;
 		layerMask = ~layerMask;
 		// Rays are cast every 0.1 units across the sprite width; the first one hitting within 0.25
 		// below allows the jump.

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public class GameManager : MonoBehaviour
 {
-    private int pLayer;
+    private int playersLayer;
 
     public float smoothCameraSens;
     public float camFollowOffset;
@@ -116,10 +116,10 @@ public class GameManager : MonoBehaviour
         playersIndexes.Add("MrSatan", 2);
         playersIndexes.Add("Vegeta", 3);
 
-        pLayer = LayerMask.NameToLayer("Players");
+        playersLayer = LayerMask.NameToLayer("Players");
 
         // Racers share the "Players" layer and pass through one another instead of colliding.
-        Physics2D.IgnoreLayerCollision(pLayer, pLayer, true);
+        Physics2D.IgnoreLayerCollision(playersLayer, playersLayer, true);
 
         GameObject.Find("Canvas/Power/BG").GetComponent<Image>().sprite = powerBGs[selectedChar];
 
@@ -254,7 +254,7 @@ public class GameManager : MonoBehaviour
         {
             GameObject.Find("Main Camera/GameOver/Window/").transform.Find("Char_" + player.name).gameObject.SetActive(true);
             GameObject.Find("Main Camera/GameOver").GetComponent<Animator>().Play("GoUp_Show");
-            GameObject.Find("Canvas").gameObject.SetActive(false);
+            GameObject.Find("Canvas").SetActive(false);
 
             AudioSource audio = player.GetComponent<AudioSource>();
 
@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
             yield break;
         }
 
-        GameObject.Find("Canvas").gameObject.SetActive(false);
+        GameObject.Find("Canvas").SetActive(false);
 
         // Rivals still alive are frozen at their current x, so they can be compared with where
         // dead racers stopped.
@@ -404,7 +404,7 @@ public class GameManager : MonoBehaviour
         {
             // The pause state is read from timeScale, so Escape switches between paused and
             // running.
-            Pause(Time.timeScale != 0 ? true : false);
+            Pause(Time.timeScale != 0);
         }
 
         if (Input.GetKeyDown(KeyCode.Mouse0))
