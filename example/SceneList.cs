@@ -1,5 +1,5 @@
 // The engine player's part: the scenes' objects, built in code with just what the scripts look up, blank
-// sprites and silent clips named for what they stand for, and the inspector values that make the jobs run.
+// sprites and silent clips named for what they stand for, and the inspector values that make the game run.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on.
+// The rules the races rest on.
 public class Rules : Play
 {
     [Fact]

@@ -4,13 +4,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of ../shared/JOBS.md, through the scenes as the example builds them.
-public class Jobs : Play
+// One test for each thing the game does, through the scenes as the example builds them.
+public class Gameplay : Play
 {
     int Count(string line) => Regex.Matches(Out, Regex.Escape(line)).Count;
 
     [Fact]
-    public void J1_LogoSweepsSlowsDownShowsTheLogoAndLoadsMain()
+    public void LogoSweepsSlowsDownShowsTheLogoAndLoadsMain()
     {
         Engine.Load("Logo");
         Transform bolt = Find("Bolt").transform;
@@ -41,7 +41,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J2_MenuUnlocksWonStagesAndShowsAnAdOnLaterVisits()
+    public void MenuUnlocksWonStagesAndShowsAnAdOnLaterVisits()
     {
         Saved(("Level1_gotDB", 1), ("Level3_gotDB", 0), ("Level6_gotDB", 1));
         Time.timeScale = 0.5f;
@@ -68,7 +68,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J3_MenuButtonsShowAndHideTheirPanels()
+    public void MenuButtonsShowAndHideTheirPanels()
     {
         // A sprite button acts once its 0.1 s flash is over.
         void Press(string path)
@@ -97,7 +97,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J3_SpriteButtonsFlashGrayAndStagesFlashSilently()
+    public void SpriteButtonsFlashGrayAndStagesFlashSilently()
     {
         Menu();
         Engine.Click("Race");
@@ -116,7 +116,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J4_PickingAFighterLightsItAndGoesOnToStagesOrTheTournament()
+    public void PickingAFighterLightsItAndGoesOnToStagesOrTheTournament()
     {
         Menu();
         GameManager.isTournament = false;
@@ -138,7 +138,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J5_AnOpenStageLoadsAfterTheMenuSoundAndALockedOneCannotBeClicked()
+    public void AnOpenStageLoadsAfterTheMenuSoundAndALockedOneCannotBeClicked()
     {
         Saved();
         Menu();
@@ -160,7 +160,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J6_RaceStartPutsTheFighterInThePlayersSlotAndCountsDown()
+    public void RaceStartPutsTheFighterInThePlayersSlotAndCountsDown()
     {
         Saved(("Level2_gotDB", 1));
         Menu();
@@ -188,7 +188,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J7_RacersRunTheCameraFollowsAndTheOneFarBehindSpeedsUp()
+    public void RacersRunTheCameraFollowsAndTheOneFarBehindSpeedsUp()
     {
         Transform player = Race();
         Transform camera = Find("Main Camera").transform, background = Find("LevelBG").transform;
@@ -205,7 +205,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J8_ThePlayerClearsTheGapOnlyByJumping()
+    public void ThePlayerClearsTheGapOnlyByJumping()
     {
         Transform player = Race();
         JumpAt(player, 12);
@@ -218,7 +218,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J9_AFullBarShootsABeamThatDownsARacerAhead()
+    public void AFullBarShootsABeamThatDownsARacerAhead()
     {
         Transform player = Race();
         RectTransform bar = Get<RectTransform>("Canvas/Power/Level");
@@ -249,7 +249,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J10_RivalsJumpShootAndUseTheirItem()
+    public void RivalsJumpShootAndUseTheirItem()
     {
         Transform player = Race();
         JumpAt(player, 12);
@@ -280,7 +280,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J11_TheStoneGivesAnItemAndTheProtectorShieldsFromASpike()
+    public void TheStoneGivesAnItemAndTheProtectorShieldsFromASpike()
     {
         Transform player = ItemRace(Protector);
         AI_Control ai = player.GetComponent<AI_Control>();
@@ -306,7 +306,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J11_ACloudCarriesThePlayerAheadUntilItLeads()
+    public void ACloudCarriesThePlayerAheadUntilItLeads()
     {
         Transform player = ItemRace(Cloud);
         Transform goku = Find("Goku").transform;
@@ -325,7 +325,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J11_SpeedUpAndSuperJumpLastTheirTime()
+    public void SpeedUpAndSuperJumpLastTheirTime()
     {
         AI_Control ai = ItemRace(SpeedUp).GetComponent<AI_Control>();
         Engine.Click("Canvas/Controls/UseItem");
@@ -343,7 +343,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J11_ASpikeDownsTheFirstRacerToRunIntoItAndIsSpent()
+    public void ASpikeDownsTheFirstRacerToRunIntoItAndIsSpent()
     {
         Transform player = ItemRace(Spike);
         Engine.Run(1.5f);
@@ -362,7 +362,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J12_FallingInEndsThePlayersRaceWithGameOverAndRetry()
+    public void FallingInEndsThePlayersRaceWithGameOverAndRetry()
     {
         Transform player = Race(fighter: 1);
         RunUntil(() => player.GetComponent<AI_Control>().isDead, 5);
@@ -389,7 +389,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J13_FinishingFirstStoresTheBallAndShowsTheLeaderboard()
+    public void FinishingFirstStoresTheBallAndShowsTheLeaderboard()
     {
         Saved();
         Transform player = Race(rivalSpeed: 250);
@@ -422,7 +422,7 @@ public class Jobs : Play
     static int Total(string fighter) => GameManager.scores.Where(s => s.Key.EndsWith("_" + fighter)).Sum(s => s.Value);
 
     [Fact]
-    public void J14_TournamentShowsSortedTotalsAndGoesOnToTheNextStage()
+    public void TournamentShowsSortedTotalsAndGoesOnToTheNextStage()
     {
         Transform player = Race(tournament: true, rivalSpeed: 250);
         JumpAt(player, 12);
@@ -447,7 +447,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J15_PauseStopsTheRaceUntilResumeAndCanLeaveForTheMenu()
+    public void PauseStopsTheRaceUntilResumeAndCanLeaveForTheMenu()
     {
         Transform player = Race();
         Get<GameManager>("GameManager").timeScale = 0.8f;
@@ -471,7 +471,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J16_Level6FadesThePlayerOutAndInAgain()
+    public void Level6FadesThePlayerOutAndInAgain()
     {
         Menu();
         GameManager.selectedChar = 3;
@@ -489,7 +489,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J17_OneAdServiceShowsInterstitialsOnResumeAndBanners()
+    public void OneAdServiceShowsInterstitialsOnResumeAndBanners()
     {
         Menu();
         AdmobAds ads = AdmobAds.instance;
@@ -509,7 +509,7 @@ public class Jobs : Play
     }
 
     [Fact]
-    public void J18_SavedWinsAreReadBackFromTheFileByTheRace()
+    public void SavedWinsAreReadBackFromTheFileByTheRace()
     {
         Saved(("Level3_gotDB", 1));
         SPlayerPrefs.Init();
